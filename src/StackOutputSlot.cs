@@ -27,6 +27,8 @@ public class StackOutputSlot : MachinePart, IInteractable {
 	}
 
 	public void ClearToInventory() {
+		PiperMain.p.game.inputActionManager.add(new CollectMakerOutputData { prop = new PropNetworkIdentifier(owner.GetComponent<PropBehaviour>()) });
+		SetAmount(0);
 	}
 
 	public void GetPrimaryVerb(out string text, out bool actionEnabled, out string errorMessage) {

@@ -1,0 +1,6 @@
+public enum CrosshairStyle {
+    Interact,
+    Collecting,
+    DeconstructHold,
+    AddPart,
+}

@@ -1,0 +1,5 @@
+public interface IGetHighlighted {
+    public void HighlightOn();
+
+    public void HighlightOff();
+}

@@ -1,0 +1,8 @@
+public enum InventoryItemPrototypeId {
+    None,
+    LightUnit,
+    Socket,
+    Obtainium,
+    Scrap,
+    Wire,
+}

@@ -1,0 +1,8 @@
+public enum PropPrototypeId {
+    AccessServer,
+    PlaceableLamp,
+    VendingMachine,
+    Assembler,
+    Extractor,
+    ScrapHeap,
+}

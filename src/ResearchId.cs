@@ -1,0 +1,6 @@
+public enum ResearchId {
+    Base,
+    Lights,
+    DisintegrationTool,
+    Disassembly,
+}

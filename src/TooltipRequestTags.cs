@@ -1,0 +1,5 @@
+[System.Flags]
+public enum TooltipRequestTags {
+    None = 0,
+    Normal = 1,
+}

@@ -1,0 +1,30 @@
+// Stand-in for Unity's Time, Input and KeyCode (the engine can't be had here): time and keys come from the host (EngineHost.RunFrame, Press, Release).
+using System.Collections.Generic;
+
+namespace UnityEngine;
+
+public static class Time {
+    internal static double t, ut;
+    public static float deltaTime { get; internal set; }
+    public static float time => (float)t;
+    public static float unscaledTime => (float)ut;
+    public static int frameCount { get; internal set; }
+}
+
+public enum KeyCode {
+    None = 0, Escape = 27, Space = 32,
+    Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+    F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+    RightShift = 303, LeftShift, LeftControl = 306,
+    Mouse0 = 323, Mouse1, Mouse2,
+}
+
+// Held keys, plus the keys that went down since the last frame ended.
+public static class Input {
+    internal static readonly HashSet<KeyCode> held = new(), down = new();
+    public static bool GetKey(KeyCode key) => held.Contains(key);
+    public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+    public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+    public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+}
