@@ -40,11 +40,16 @@ public class Scene {
         Hold(key, FrameTime);
     }
 
+    /// <summary>Keys joined by '+' (shift+lmb) are held together.</summary>
     public void Hold(string key, float seconds) {
-        KeyCode code = ToKeyCode(key.ToLowerInvariant());
-        EngineHost.Press(code);
+        KeyCode[] codes = key.ToLowerInvariant().Split('+').Select(ToKeyCode).ToArray();
+        foreach (KeyCode code in codes) {
+            EngineHost.Press(code);
+        }
         Wait(seconds);
-        EngineHost.Release(code);
+        foreach (KeyCode code in codes) {
+            EngineHost.Release(code);
+        }
         Frames(1);
     }
 
