@@ -13,11 +13,19 @@ public unsafe struct Prop {
     public PropData data;
 
     public bool getUpgraded(int index) {
-        return (upgradedMask & (1 << index)) != 0;
+        return bit(upgradedMask, index);
     }
 
     public void setUpgraded(int index, bool upgraded) {
-        upgradedMask = (byte)(upgraded ? upgradedMask | (1 << index) : upgradedMask & ~(1 << index));
+        upgradedMask = withBit(upgradedMask, index, upgraded);
+    }
+
+    private static bool bit(byte mask, int index) {
+        return (mask & (1 << index)) != 0;
+    }
+
+    private static byte withBit(byte mask, int index, bool value) {
+        return (byte)(value ? mask | (1 << index) : mask & ~(1 << index));
     }
 
     public struct SlabHeader {
@@ -45,19 +53,19 @@ public unsafe struct Prop {
         public fixed ulong doneTick[MaxSlots];
 
         public bool getInput(int slot) {
-            return (inputMask & (1 << slot)) != 0;
+            return bit(inputMask, slot);
         }
 
         public bool getOutput(int slot) {
-            return (outputMask & (1 << slot)) != 0;
+            return bit(outputMask, slot);
         }
 
         public void setInput(int slot, bool value) {
-            inputMask = (byte)(value ? inputMask | (1 << slot) : inputMask & ~(1 << slot));
+            inputMask = withBit(inputMask, slot, value);
         }
 
         public void setOutput(int slot, bool value) {
-            outputMask = (byte)(value ? outputMask | (1 << slot) : outputMask & ~(1 << slot));
+            outputMask = withBit(outputMask, slot, value);
         }
     }
 
@@ -65,11 +73,11 @@ public unsafe struct Prop {
         public byte collectedMask;
 
         public bool getCollected(int part) {
-            return (collectedMask & (1 << part)) != 0;
+            return bit(collectedMask, part);
         }
 
         public void setCollected(int part, bool value) {
-            collectedMask = (byte)(value ? collectedMask | (1 << part) : collectedMask & ~(1 << part));
+            collectedMask = withBit(collectedMask, part, value);
         }
     }
 
