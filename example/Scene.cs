@@ -78,7 +78,7 @@ public class Scene {
         var lines = new List<string> {
             $"mode: {hud.modeText.text} | crosshair: {hud.crosshairProgress:0.00}",
             $"left: {Prompt(hud.leftPrompt, hud.leftPromptError)} | right: {Prompt(hud.rightPrompt, hud.rightPromptError)}",
-            $"tooltips: {string.Join("; ", Texts(hud.tooltips))}",
+            $"tooltips: {string.Join("; ", Texts(hud.tooltips))}".TrimEnd(),
         };
         if (hud.accessList.style.display == DisplayStyle.Flex) {
             lines.Add($"access: {string.Join("; ", Texts(hud.accessList))}");

@@ -106,14 +106,18 @@ public class GameHud : MonoBehaviour {
         if (!_tooltipsHidden && player.raycastHitsCount > 0 && player.raycastHits[0].distance <= _tooltipDistance) {
             provider = player.raycastHits[0].collider.GetComponent<TooltipProvider>();
         }
-        // Built when the target changes or was marked dirty, else brought up to date.
+        // Brought up to date while the target stays; built anew when it changes or was marked dirty,
+        // also by this update.
         if (provider == null) {
             ClearTooltip();
-        } else if (provider != _tooltipTarget || _tooltipDirty) {
+            return;
+        }
+        if (provider == _tooltipTarget) {
+            provider.updateTooltips(mode.RequestedTooltipTags);
+        }
+        if (provider != _tooltipTarget || _tooltipDirty) {
             ShowTooltips(provider.createTooltips(mode.RequestedTooltipTags), provider);
             _tooltipDirty = false;
-        } else {
-            provider.updateTooltips(mode.RequestedTooltipTags);
         }
     }
 
