@@ -18,12 +18,19 @@ public static class PartTakenEffect {
         emission.rateOverTime = 0;
     }
 
-    /// <summary>The emission ramp of a local hold: 0 to particles per second over duration.</summary>
+    /// <summary>
+    /// The emission ramp of a local hold: 0 to particles per second over duration, then the burst
+    /// and stop of a finished hold.
+    /// </summary>
     public static Tween PlayRemote(ParticleSystem system, float duration, int particles, Ease ease) {
         system.Play();
         return DOTween.To(x => {
             var emission = system.emission;
-            emission.rateOverTime = x * particles;
+            emission.rateOverTime = x < 1f ? x * particles : 0f;
+            if (x >= 1f) {
+                system.TriggerSubEmitter(0);
+                system.Stop();
+            }
         }, 0, 1, duration).SetEase(ease).Play();
     }
 }

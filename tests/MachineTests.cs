@@ -76,11 +76,13 @@ public unsafe class MachineTests {
         Scene s = SceneBuilder.Build();
         SourceRemovablePart casing = Get<SourceRemovablePart>("Casing");
         s.game.inputActionManager.add(new CollectPartData { prop = new PropNetworkIdentifier(Get<PropBehaviour>("ScrapHeap")), partIndex = 0 });
-        s.Wait(0.3f);
+        s.Wait(0.15f);
         Assert.False(casing.gameObject.activeSelf);
         Assert.True(casing.takenSystem.isPlaying);
-        Assert.Equal(1000f, casing.takenSystem.emission.rateOverTime.constant);
+        Assert.InRange(casing.takenSystem.emission.rateOverTime.constant, 100f, 900f);
         Assert.Equal(6, Count(s, InventoryItemPrototypeId.Scrap));
+        s.Wait(0.15f);
+        Assert.False(casing.takenSystem.isPlaying);
     }
 
     [Fact]
