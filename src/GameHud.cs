@@ -80,7 +80,7 @@ public class GameHud : MonoBehaviour {
         _tooltipDistance = distance;
     }
 
-    /// <summary>The current target's tooltips are built again on the next frame.</summary>
+    /// <summary>The current target's tooltips are built again at the HUD's next tooltip update: this frame's, when the provider's own update marks them.</summary>
     public void MarkTooltipDirty() {
         _tooltipDirty = true;
     }

@@ -1,5 +1,4 @@
 [System.Flags]
 public enum TooltipRequestTags {
-    None = 0,
     Normal = 1,
 }

@@ -6,7 +6,7 @@ namespace DG.Tweening;
 
 public delegate void DOSetter<in T>(T pNewValue);
 
-public enum Ease { Linear, InQuad, OutQuad }
+public enum Ease { InQuad, OutQuad }
 
 public abstract class Tween {
     internal bool active = true, playing = true;

@@ -36,7 +36,7 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Rendering {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine.Serialization {

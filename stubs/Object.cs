@@ -157,7 +157,7 @@ public class Object {
     }
 }
 
-public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+public enum PrimitiveType { Cube }
 
 public sealed class GameObject : Object {
     static Material defaultMaterial;
@@ -239,7 +239,6 @@ public sealed class GameObject : Object {
         foreach (var c in comps) if (c is T t) list.Add(t);
         return list.ToArray();
     }
-    public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
     public T GetComponentInChildren<T>(bool includeInactive) {
         var all = GetComponentsInChildren<T>(includeInactive);
         return all.Length > 0 ? all[0] : default;

@@ -1,12 +1,7 @@
 // Stand-in for Unity's physics queries (Physics, Collider, BoxCollider, RaycastHit, LayerMask; the engine can't be had here): no physics engine, only rays against axis-aligned boxes.
 namespace UnityEngine;
 
-public struct LayerMask {
-    int mask;
-    public int value { get => mask; set => mask = value; }
-    public static implicit operator int(LayerMask m) => m.mask;
-    public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
-}
+public struct LayerMask { }
 
 public struct RaycastHit {
     public float distance;
@@ -18,14 +13,13 @@ public struct RaycastHit {
 
 public class Collider : Component {
     public bool enabled { get; set; } = true;
-    public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 }
 
 public class BoxCollider : Collider {
     public Vector3 center { get; set; }
     public Vector3 size { get; set; } = Vector3.one;
     // World box: axis-aligned, rotation ignored.
-    public override Bounds bounds {
+    public Bounds bounds {
         get { var s = transform.lossyScale; return new(transform.position + Vector3.Scale(center, s), Transform.Abs(Vector3.Scale(size, s))); }
     }
 }

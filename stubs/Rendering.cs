@@ -13,7 +13,6 @@ public class Renderer : Component {
     public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
     public Material sharedMaterial { get => materials.Length > 0 ? materials[0] : null; set => materials = new[] { value }; }
     public Material[] sharedMaterials { get => (Material[])materials.Clone(); set => materials = value == null ? new Material[0] : (Material[])value.Clone(); }
-    public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     // A unit cube at the object's position, scaled by its lossy scale (rotation ignored).
     public Bounds bounds
         => new(transform.position, Transform.Abs(transform.lossyScale));
@@ -23,7 +22,6 @@ public class Renderer : Component {
         if (properties == null) blocks.Remove(materialIndex);
         else blocks[materialIndex] = properties.Copy();
     }
-    public void GetPropertyBlock(MaterialPropertyBlock dest) => GetPropertyBlock(dest, -1);
     public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex) {
         dest.Clear();
         if (blocks.TryGetValue(materialIndex, out var b)) dest.CopyFrom(b);
@@ -113,7 +111,7 @@ public class ParticleSystem : Component {
     }
 }
 
-public enum TextureMipmapLimitBiasMode { OffsetGlobalLimit, OverrideGlobalLimit }
+public enum TextureMipmapLimitBiasMode { OffsetGlobalLimit }
 
 public struct TextureMipmapLimitSettings {
     public TextureMipmapLimitBiasMode limitBiasMode;
