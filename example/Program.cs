@@ -25,7 +25,7 @@ while ((line = Console.ReadLine()) != null) {
                 scene.Press(words[1]);
                 break;
             case "hold" when words.Length == 3:
-                scene.Hold(words[1], Number(words[2]));
+                scene.Hold(words[1], Number(words[2]), () => Console.WriteLine("still held:\n" + scene.Screen()));
                 break;
             case "wait" when words.Length == 2:
                 scene.Wait(Number(words[1]));

@@ -40,13 +40,14 @@ public class Scene {
         Hold(key, FrameTime);
     }
 
-    /// <summary>Keys joined by '+' (shift+lmb) are held together.</summary>
-    public void Hold(string key, float seconds) {
+    /// <summary>Keys joined by '+' (shift+lmb) are held together; beforeRelease runs while they are still down.</summary>
+    public void Hold(string key, float seconds, Action beforeRelease = null) {
         KeyCode[] codes = key.ToLowerInvariant().Split('+').Select(ToKeyCode).ToArray();
         foreach (KeyCode code in codes) {
             EngineHost.Press(code);
         }
         Wait(seconds);
+        beforeRelease?.Invoke();
         foreach (KeyCode code in codes) {
             EngineHost.Release(code);
         }
