@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Placement: the light placer and the distance placer (keys 3 and 4), the lamp prefab and a few
-/// light units. Lamps go on the floor behind the player (z &lt; -2).
+/// light units. The floor behind the player (z &lt; -2) is free for lamps.
 /// </summary>
 public static partial class SceneBuilder {
     static partial void BuildPlacement(Scene scene) {

@@ -59,13 +59,8 @@ public unsafe class Game {
             case PlacePropWithCostData place: {
                 Constants.propCosts.TryGetValue(place.propPrototypeId, out var costs);
                 costs ??= Array.Empty<(InventoryItemPrototypeId, int)>();
-                foreach ((InventoryItemPrototypeId item, int count) in costs) {
-                    if (inventory.getCount(item) < count) {
-                        return;
-                    }
-                }
-                foreach ((InventoryItemPrototypeId item, int count) in costs) {
-                    inventory.take(item, count);
+                if (!inventory.takeAll(costs)) {
+                    return;
                 }
                 spawnProp(place.propPrototypeId, place.position, Quaternion.Euler(place.eulerRotation));
                 break;
@@ -80,9 +75,7 @@ public unsafe class Game {
                     return;
                 }
                 p->data.multiPart.setCollected(collect.partIndex, true);
-                foreach ((InventoryItemPrototypeId item, int count) in part.refund) {
-                    inventory.add(item, count);
-                }
+                inventory.addAll(part.refund);
                 break;
             }
             case SetPropUpgradeSlotData upgrade: {

@@ -15,9 +15,7 @@ public class PlaceableLampBehavior : PropBehaviour, IDisintegrate, IGetHighlight
 
     public void Disintegrate(InteractionMode interactionMode) {
         PiperMain.p.game.removeProp(propHandle.index);
-        foreach ((InventoryItemPrototypeId item, int count) in Constants.propCosts[PropPrototypeId]) {
-            PiperMain.p.game.world.data.inventory.add(item, count);
-        }
+        PiperMain.p.game.world.data.inventory.addAll(Constants.propCosts[PropPrototypeId]);
     }
 
     public void HighlightOn() {

@@ -1,5 +1,3 @@
-using System.Linq;
-
 /// <summary>A machine of crafting slots; each slot turns its recipe's inputs into output over the craft time.</summary>
 public unsafe class SlotCrafterBehavior : PropBehaviour {
     public static SlotCrafterRecipe GetCurrentRecipe(PropHandle handle) {
@@ -18,15 +16,10 @@ public unsafe class SlotCrafterBehavior : PropBehaviour {
         } else if (p->data.slotCrafter.getInput(slot)) {
             // A recipe without inputs is crafting and has nothing to give back.
             if (recipe.HasInput) {
-                foreach ((InventoryItemPrototypeId item, int count) in recipe.inputs) {
-                    inventory.add(item, count);
-                }
+                inventory.addAll(recipe.inputs);
                 p->data.slotCrafter.setInput(slot, false);
             }
-        } else if (recipe.inputs.All(i => inventory.getCount(i.Item1) >= i.Item2)) {
-            foreach ((InventoryItemPrototypeId item, int count) in recipe.inputs) {
-                inventory.take(item, count);
-            }
+        } else if (inventory.takeAll(recipe.inputs)) {
             p->data.slotCrafter.setInput(slot, true);
             p->data.slotCrafter.doneTick[slot] = world.data.currentTick + (ulong)(recipe.craftTime * Constants.ticksPerSecond);
         }

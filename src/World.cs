@@ -103,6 +103,25 @@ public unsafe class World {
             return true;
         }
 
+        public void addAll((InventoryItemPrototypeId, int)[] items) {
+            foreach ((InventoryItemPrototypeId item, int count) in items) {
+                add(item, count);
+            }
+        }
+
+        /// <summary>Takes every (item, count) only when all of them are there.</summary>
+        public bool takeAll((InventoryItemPrototypeId, int)[] items) {
+            foreach ((InventoryItemPrototypeId item, int count) in items) {
+                if (getCount(item) < count) {
+                    return false;
+                }
+            }
+            foreach ((InventoryItemPrototypeId item, int count) in items) {
+                take(item, count);
+            }
+            return true;
+        }
+
         public IEnumerable<KeyValuePair<InventoryItemPrototypeId, int>> all() {
             return _counts;
         }
