@@ -184,6 +184,7 @@ public class FingerInteraction : InteractionMode
 
         if (!secondaryHoldable)
         {
+            gameHud.ChangeRightClickPrompt("", true, "", false);
             return;
         }
 

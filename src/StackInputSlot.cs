@@ -95,15 +95,15 @@ public class StackInputSlot : MachinePart, IInteractable {
 		}
 
 		BaseStepIndicator newIndicator = null;
-		// With the condition i >= newMax only the indicator keyed exactly newMax can be chosen.
+		// The first indicator found going down is the largest keyed at most newMax.
 		for (int i = newMax; i > 0; i--) {
-			if (stackIndicators.ContainsKey(i) && i >= newMax) {
+			if (stackIndicators.ContainsKey(i) && newIndicator == null) {
 				newIndicator = stackIndicators[i];
 			}
 		}
 
 		if (newIndicator == null) {
-			// Falls back to the last entry when no indicator matches newMax.
+			// Falls back to the last entry when no indicator is keyed at most newMax.
 			newIndicator = stackIndicators.Last().Value;
 		}
 

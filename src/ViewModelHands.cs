@@ -157,8 +157,9 @@ public class ViewModelHands : MonoBehaviour {
             if (_tapElapsed < tapRiseTime) tapProgress = _tapElapsed / tapRiseTime;
             else if (_tapElapsed < tapRiseTime + tapFallTime) tapProgress = 1f - (_tapElapsed - tapRiseTime) / tapFallTime;
             else _tapping = false;
-            // While tapping, the tap's gesture and item replace the mode's for the whole pulse.
-            if (_tapping) { gesture = _tapGesture; hasItem = _tapHasItem; item = _tapItem; available = _tapItemAvailable; }
+            // While tapping, the tap's gesture and item replace the mode's for the whole pulse; the
+            // miniature stays only for a Place tap.
+            if (_tapping) { gesture = _tapGesture; hasItem = _tapHasItem; item = _tapItem; available = _tapItemAvailable; if (gesture != HandGesture.Place) miniature = null; }
         }
 
         float target = Mathf.Max(interactionProgress, tapProgress);

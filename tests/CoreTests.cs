@@ -52,6 +52,9 @@ public class CoreTests {
         Assert.Equal("Poke", s.hud.leftPrompt.text);
         Assert.Equal("Twist", s.hud.rightPrompt.text);
         Assert.Equal(HandGesture.Press, Gesture(s));
+        s.Look("InputSlot");
+        Assert.Equal("", s.hud.rightPrompt.text);
+        s.Look("Button");
 
         s.Press("2");
         Assert.IsType<DisintegratorTool>(s.selector.CurrentMode);

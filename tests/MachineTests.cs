@@ -36,6 +36,8 @@ public unsafe class MachineTests {
         s.Wait(0.05f);
         AssertPrompt(s, "Insert Obtainium", false);
         Assert.Equal(15, Count(s, InventoryItemPrototypeId.Obtainium));
+        Get<StackInputSlot>("InputSlot").SetSlotMaxSize(8);
+        Assert.True(GameObject.Find("InputSlot").transform.Find("5").gameObject.activeSelf);
     }
 
     [Fact]

@@ -96,6 +96,9 @@ public class PlacementTests {
         Assert.Empty(miniature.GetComponentsInChildren<Collider>(true));
         Assert.False(miniature.GetComponent<PlaceableLampBehavior>().isBound);
         Assert.Equal("Floor", s.controller.raycastHits[0].transform.name);
+        s.hands.PlayInteract(HandGesture.Press);
+        s.Wait(Scene.FrameTime);
+        Assert.Equal(0, s.hands.palmAnchor.childCount);
     }
 
     [Fact]
