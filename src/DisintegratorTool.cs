@@ -107,10 +107,9 @@ public class DisintegratorTool : InteractionMode
             IDisintegrate interactable = _highlighted.GetComponent<IDisintegrate>();
             if (interactable != null)
             {
-                bool interactable3 = interactable.CanBeDisintegrated(this);
                 // The prompt stays visible but disabled when the target refuses, so the player
                 // sees why nothing happens.
-                gameHud.ChangeLeftClickPrompt("Recycle", interactable3, "", false);
+                gameHud.ChangeLeftClickPrompt("Recycle", interactable.CanBeDisintegrated(this), "", false);
             }
         }
         else
