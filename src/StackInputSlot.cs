@@ -51,19 +51,19 @@ public class StackInputSlot : MachinePart, IInteractable {
 			SUtil.ReleaseAssert(false, "");
 		}
 
-		int ctr = PiperMain.p.game.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium);
+		int heldObtainium = PiperMain.p.game.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium);
 		// Offers as much as both the free space and the inventory allow, e.g. max 10, current 7, 5
 		// held gives x3.
-		int newAdd = Math.Min(maxInput - currentInput, ctr);
+		int insertAmount = Math.Min(maxInput - currentInput, heldObtainium);
 
-		if (newAdd == 0) {
+		if (insertAmount == 0) {
 			text = "Insert " + InventoryItemPrototypes.instance[InventoryItemPrototypeId.Obtainium].name;
 			actionEnabled = false;
 			errorMessage = "";
 			return;
 		}
 
-		text = $"Insert {InventoryItemPrototypes.instance[InventoryItemPrototypeId.Obtainium].name} x{newAdd}";
+		text = $"Insert {InventoryItemPrototypes.instance[InventoryItemPrototypeId.Obtainium].name} x{insertAmount}";
 		actionEnabled = true;
 		errorMessage = "";
 	}
