@@ -16,7 +16,7 @@ public class FingerInteraction : InteractionMode
     /// Seconds the primary button has been held on _holdTarget; _secondaryTime does the same for
     /// _secondaryTarget.
     /// </summary>
-    private float time;
+    private float _holdTime;
     private IInteractable _holdTarget;
     private float _secondaryTime;
     private IInteractable _secondaryTarget;
@@ -86,7 +86,7 @@ public class FingerInteraction : InteractionMode
             _holdTarget.ResetVisuals();
             _holdTarget = null;
         }
-        time = 0;
+        _holdTime = 0;
         _secondaryTarget = null;
         _secondaryTime = 0;
         gameHud.ClearCrosshairProgress();
@@ -105,7 +105,7 @@ public class FingerInteraction : InteractionMode
             _holdTarget.ResetVisuals();
             gameHud.ClearCrosshairProgress();
             _holdTarget = null;
-            time = 0;
+            _holdTime = 0;
             justReleasedHold = true;
         }
 
@@ -131,27 +131,27 @@ public class FingerInteraction : InteractionMode
                     if (_holdTarget == null && !justReleasedHold && PiperMain.p.input.GetPrimaryActionDown() && interactableObjectComp.IsInteractable(this))
                     {
                         _holdTarget = interactableObjectComp;
-                        time = 0;
+                        _holdTime = 0;
                         interactableObjectComp.StartVisuals();
                     }
                     if (_holdTarget == interactableObjectComp)
                     {
-                        time += Time.deltaTime;
+                        _holdTime += Time.deltaTime;
                         // Progress runs from 0 to 1, for example 0.75 s held on a 1.5 s
                         // interaction shows 0.5.
-                        gameHud.SetCrosshairProgress(time / _holdTarget.interactionTime());
+                        gameHud.SetCrosshairProgress(_holdTime / _holdTarget.interactionTime());
                         interactableObjectComp.UpdateVisuals();
 
                         // Strictly greater, so the interaction fires on the first frame after the
                         // full time has passed.
-                        if (time > interactableObjectComp.interactionTime())
+                        if (_holdTime > interactableObjectComp.interactionTime())
                         {
                             interactableObjectComp.EndVisuals();
                             gameHud.ClearCrosshairProgress();
                             InteractWithHighlighted();
                             ChangeHighlight();
                             _holdTarget = null;
-                            time = 0;
+                            _holdTime = 0;
                             return false;
                         }
                     }
