@@ -193,8 +193,7 @@ public class SlotCrafterSlot : MachinePart, IInteractable, IGetHighlighted, Tool
 			_tooltipState = SlotTooltipState.Input;
 			var tooltips = new List<VisualElement>();
 			foreach (var input in recipe.inputs) {
-				var itemId = input.Item1;
-				tooltips.Add(ItemInfoTooltip.Create(itemId));
+				tooltips.Add(ItemInfoTooltip.Create(input.Item1));
 			}
 
 			return tooltips;
@@ -241,10 +240,8 @@ public class SlotCrafterSlot : MachinePart, IInteractable, IGetHighlighted, Tool
 		var hasOutput = prop->data.slotCrafter.getOutput(_editorOnlySlotIndex);
 		// Requires child objects named "Output" and "Input"; Find returns null and this throws if
 		// either is absent.
-		var outputGameObject = transform.Find("Output").gameObject;
-		outputGameObject.SetActive(hasOutput);
-		var inputGameObject = transform.Find("Input").gameObject;
-		inputGameObject.SetActive(hasInput);
+		transform.Find("Output").gameObject.SetActive(hasOutput);
+		transform.Find("Input").gameObject.SetActive(hasInput);
 	}
 
 	private enum SlotTooltipState {
